@@ -45,9 +45,7 @@ namespace SelroRia {
 			if (OriginalBuffer == null) {
 				return (DataBlock.AccessResult.ReadError);
 			}
-			// A block ending exactly at the end of the buffer is rejected too, because the test
-			// uses >= rather than >.
-			if ((this._OriginalAddress + this._Data.Length) >= OriginalBuffer.Length) {
+			if ((this._OriginalAddress + this._Data.Length) > OriginalBuffer.Length) {
 				return (DataBlock.AccessResult.ReadError);
 			}
 
@@ -59,7 +57,7 @@ namespace SelroRia {
 
 		public DataBlock.AccessResult WriteBack(Byte[] OriginalBuffer) {
 			// An unchanged block is never copied back, so the caller's buffer is left alone. The
-			// changed flag stays set after a successful write.
+			// changed flag is cleared after a successful write.
 			if (this._HasChanged == false) {
 				return (DataBlock.AccessResult.WasUnchanged);
 			}
@@ -67,11 +65,12 @@ namespace SelroRia {
 			if (OriginalBuffer == null) {
 				return (DataBlock.AccessResult.WriteError);
 			}
-			if ((this._OriginalAddress + this._Data.Length) >= OriginalBuffer.Length) {
+			if ((this._OriginalAddress + this._Data.Length) > OriginalBuffer.Length) {
 				return (DataBlock.AccessResult.WriteError);
 			}
 
 			Buffer.BlockCopy(this._Data, 0, OriginalBuffer, (Int32)this._OriginalAddress, this._Data.Length);
+			this._HasChanged = false;
 
 			return (DataBlock.AccessResult.OK);
 		}

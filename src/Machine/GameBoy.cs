@@ -94,7 +94,7 @@ namespace SelroRia.Machine {
 				Identity.Vectors VectorData = new Identity.Vectors(Rst00: Binary.SwapUInt64(BitConverter.ToUInt64(this._Data, 0)), Rst08: Binary.SwapUInt64(BitConverter.ToUInt64(this._Data, 8)), Rst10: Binary.SwapUInt64(BitConverter.ToUInt64(this._Data, 16)), Rst18: Binary.SwapUInt64(BitConverter.ToUInt64(this._Data, 24)), Rst20: Binary.SwapUInt64(BitConverter.ToUInt64(this._Data, 32)), Rst28: Binary.SwapUInt64(BitConverter.ToUInt64(this._Data, 40)), Rst30: Binary.SwapUInt64(BitConverter.ToUInt64(this._Data, 48)), Rst38: Binary.SwapUInt64(BitConverter.ToUInt64(this._Data, 56)), VBlank: Binary.SwapUInt64(BitConverter.ToUInt64(this._Data, 64)), LCDCStatus: Binary.SwapUInt64(BitConverter.ToUInt64(this._Data, 72)), Timer: Binary.SwapUInt64(BitConverter.ToUInt64(this._Data, 80)), Serial: Binary.SwapUInt64(BitConverter.ToUInt64(this._Data, 88)), Joypad: Binary.SwapUInt64(BitConverter.ToUInt64(this._Data, 96)));
 				// Single-byte header fields are widened to UInt16, so they can never equal the
 				// 0xDEAD-style "unset" markers.
-				this.ActiveIdentity = new Identity(D: String.Empty, VD: VectorData, T: Encoding.GetEncoding(1252).GetString(this._Data, 0x134, 16).Trim('\0', '€', 'Ŕ'), CT: this._Data[0x147], ROMSz: this._Data[0x148], RAMSz: this._Data[0x149], R: this._Data[0x14A], L: this._Data[0x14B], V: this._Data[0x14C]);
+				this.ActiveIdentity = new Identity(D: String.Empty, VD: VectorData, T: Encoding.GetEncoding(1252).GetString(this._Data, 0x134, 16).Trim('\0', '€', 'À'), CT: this._Data[0x147], ROMSz: this._Data[0x148], RAMSz: this._Data[0x149], R: this._Data[0x14A], L: this._Data[0x14B], V: this._Data[0x14C]);
 			}
 
 			public void Save() {
@@ -319,10 +319,10 @@ namespace SelroRia.Machine {
 			}
 			Byte[] _DataSource;
 			/// <summary>
-			/// Maps the four 2-bit pixel values to palette entries. 0x93 picks entries 3,0,1,2 for
+			/// Maps the four 2-bit pixel values to palette entries. 0xE4 picks entries 0,1,2,3 for
 			/// values 0..3.
 			/// </summary>
-			Byte _BGPaletteRegister = 0x93;
+			Byte _BGPaletteRegister = 0xE4;
 
 			public Int32 TotalTilesLoaded {
 				get {
@@ -416,7 +416,7 @@ namespace SelroRia.Machine {
 									// A high bit of zero means an absolute 15-bit position in the
 									// output, read big-endian. The +1 and -1 cancel, so the
 									// position is Byte1<<8|Byte2.
-									UInt32 Offset = (UInt32)(Byte1 << 8) | (UInt32)(Byte2 + 1);
+									UInt32 Offset = (UInt32)(Byte1 << 8) + (UInt32)(Byte2 + 1);
 									for (int i = 0; i < Length + 1; i++) {
 										Destination.Add(Destination[(Int32)(Offset + i - 1)]);
 									}
@@ -436,7 +436,7 @@ namespace SelroRia.Machine {
 								Byte1 = this.ReadByte(Source, ref Address);
 								if ((Byte1 & 128) == 0) {
 									Byte2 = this.ReadByte(Source, ref Address);
-									UInt32 Offset = (UInt32)(Byte1 << 8) | (UInt32)(Byte2 + 1);
+									UInt32 Offset = (UInt32)(Byte1 << 8) + (UInt32)(Byte2 + 1);
 									for (int i = 0; i < Length + 1; i++) {
 										Destination.Add(Reverse(Destination[(Int32)(Offset + i - 1)]));
 									}
@@ -453,7 +453,7 @@ namespace SelroRia.Machine {
 								Byte1 = this.ReadByte(Source, ref Address);
 								if ((Byte1 & 128) == 0) {
 									Byte2 = this.ReadByte(Source, ref Address);
-									UInt32 Offset = (UInt32)(Byte1 << 8) | (UInt32)(Byte2 + 1);
+									UInt32 Offset = (UInt32)(Byte1 << 8) + (UInt32)(Byte2 + 1);
 									for (int i = 0; i < Length + 1; i++) {
 										// Reads backwards from the given position, one step lower
 										// for each byte emitted.
