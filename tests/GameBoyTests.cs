@@ -11,7 +11,7 @@ namespace SelroRia.Tests {
 		/// title "TEST" with the colour-only flag 0xC0, and a header that IsIdentityValid accepts
 		/// unless CartType says otherwise.
 		/// </summary>
-		public static String WriteROM(Byte CartType = 0x1B) {
+		private static String WriteROM(Byte CartType = 0x1B) {
 			Byte[] Data = new Byte[0x1000];
 			for (Int32 i = 0; i < 0x68; i++) {
 				Data[i] = (Byte)i;
@@ -31,6 +31,14 @@ namespace SelroRia.Tests {
 			return (Filename);
 		}
 
+		private static GameBoy.ROM OpenROM(Byte CartType = 0x1B) {
+			String Filename = WriteROM(CartType);
+			GameBoy.ROM Rom = new GameBoy.ROM(Filename);
+			File.Delete(Filename);
+
+			return (Rom);
+		}
+
 		[Fact]
 		public void PointersAndOffsetsConvertBothWays() {
 			Assert.Equal(0x8000u, GameBoy.Pointer2Offset(0x020040));
@@ -43,9 +51,7 @@ namespace SelroRia.Tests {
 
 		[Fact]
 		public void OpenReadsTheHeader() {
-			String Filename = WriteROM();
-			GameBoy.ROM Rom = new GameBoy.ROM(Filename);
-			File.Delete(Filename);
+			GameBoy.ROM Rom = OpenROM();
 
 			GameBoy.ROM.Identity Ident = Rom.ActiveIdentity;
 			Assert.Equal(0x1000, Rom.Data.Length);
@@ -57,9 +63,7 @@ namespace SelroRia.Tests {
 
 		[Fact]
 		public void IdentifyMatchesPatternsAndRefusesInvalidHeaders() {
-			String Filename = WriteROM();
-			GameBoy.ROM Rom = new GameBoy.ROM(Filename);
-			File.Delete(Filename);
+			GameBoy.ROM Rom = OpenROM();
 
 			Int32 No = 0;
 			GameBoy.ROM.Identity[] Known = { new GameBoy.ROM.Identity("Other", T: "OTHER"), new GameBoy.ROM.Identity("Match", VD: new GameBoy.ROM.Identity.Vectors(Joypad: 0x6061626364656667), CT: 0x1B) };
@@ -72,9 +76,7 @@ namespace SelroRia.Tests {
 			Assert.Equal(GameBoy.ROM.Identity.IdentityResult.UnknownROM, Rom.Identify(ref Unknown, ref No));
 			Assert.Equal(-1, No);
 
-			Filename = WriteROM(CartType: 0x50);
-			GameBoy.ROM Invalid = new GameBoy.ROM(Filename);
-			File.Delete(Filename);
+			GameBoy.ROM Invalid = OpenROM(CartType: 0x50);
 			GameBoy.ROM.Identity Any = new GameBoy.ROM.Identity("Any");
 			Assert.Equal(GameBoy.ROM.Identity.IdentityResult.InvalidROM, Invalid.Identify(ref Any));
 		}
