@@ -36,7 +36,9 @@ namespace SelroRia {
 			this._OriginalAddress = Address;
 			this._Data = new Byte[Length];
 
-			this.Reload(OriginalBuffer);
+			if (this.Reload(OriginalBuffer) != DataBlock.AccessResult.OK) {
+				throw new ArgumentException("Buffer is null or too short for the block");
+			}
 
 			return;
 		}

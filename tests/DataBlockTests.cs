@@ -27,6 +27,9 @@ namespace SelroRia.Tests {
 
 		[Fact]
 		public void MissingOrShortBuffersAreRefused() {
+			Assert.Throws<ArgumentException>(() => new DataBlock(null, 0, 4));
+			Assert.Throws<ArgumentException>(() => new DataBlock(new Byte[15], 12, 4));
+
 			DataBlock Block = new DataBlock(new Byte[16], 12, 4);
 			Assert.Equal(DataBlock.AccessResult.ReadError, Block.Reload(null));
 			Assert.Equal(DataBlock.AccessResult.ReadError, Block.Reload(new Byte[15]));
