@@ -77,17 +77,17 @@ namespace SelroRia.Machine {
 			public void Open(String Filename) {
 				this._Filename = Filename;
 
-				Stream Reader = new FileStream(this._Filename, FileMode.Open, FileAccess.Read);
-				BinaryReader Stream = new BinaryReader(Reader);
+				Stream Input = new FileStream(this._Filename, FileMode.Open, FileAccess.Read);
+				BinaryReader Reader = new BinaryReader(Input);
 
-				Stream.BaseStream.Seek(0, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(0, SeekOrigin.Begin);
 				// Reads the whole file into memory, so the header reads below need at least 0x14D
 				// bytes.
-				this._Data = new Byte[Reader.Length];
-				if (Reader.Read(this._Data, 0, this._Data.Length) != this._Data.Length) {
+				this._Data = new Byte[Input.Length];
+				if (Input.Read(this._Data, 0, this._Data.Length) != this._Data.Length) {
 					throw new Exception("Mismatch of file size and bytes read!");
 				}
-				Stream.Close();
+				Reader.Close();
 
 				// Each vector is eight bytes, made big-endian with SwapUInt64 so that comparisons
 				// match the byte order in the file.
@@ -100,11 +100,11 @@ namespace SelroRia.Machine {
 			public void Save() {
 				// FileMode.Open keeps the existing file and overwrites it from the start. Bytes
 				// past the buffer length are left in place.
-				Stream Writer = new FileStream(this._Filename, FileMode.Open, FileAccess.Write);
-				BinaryWriter Stream = new BinaryWriter(Writer);
+				Stream Output = new FileStream(this._Filename, FileMode.Open, FileAccess.Write);
+				BinaryWriter Writer = new BinaryWriter(Output);
 
-				Stream.Write(this._Data);
-				Stream.Close();
+				Writer.Write(this._Data);
+				Writer.Close();
 			}
 
 			public Identity.IdentityResult Identify(ref Identity[] Ident, ref Int32 No) {
