@@ -4,7 +4,7 @@ namespace SelroRia {
 	public static class Binary {
 		public static UInt16 Read16(Byte[] Buffer, UInt32 Offset) {
 			// Reads big-endian: bytes 0x12,0x34 give 0x1234.
-			return ((UInt16)(((UInt16)Buffer[Offset] << 8) | (UInt16)Buffer[Offset + 1]));
+			return ((UInt16)((Buffer[Offset] << 8) | Buffer[Offset + 1]));
 		}
 
 		/// <summary>

@@ -495,10 +495,9 @@ namespace SelroRia.Machine {
 			private Byte Reverse(Byte In) {
 				Byte Out = 0;
 				// Mirrors the bit order of a byte, so 0x01 becomes 0x80.
-				for (Byte i = 0x80; Convert.ToInt32(i) > 0; i >>= 1) {
+				for (Byte i = 0x80; i > 0; i >>= 1) {
 					Out >>= 1;
-					Byte Masked = (Byte)(In & i);
-					if (Masked != 0) {
+					if ((In & i) != 0) {
 						Out |= 128;
 					}
 				}
@@ -535,15 +534,15 @@ namespace SelroRia.Machine {
 							// Each row is two bytes. The first gives bit 0 of each pixel and the
 							// second gives bit 1, most significant bit first for the leftmost
 							// pixel.
-							Byte Byte1 = (Byte)((_DataSource[Source] & (0x80 >> k)) >> (7 - (k >> 0)));
-							Byte Byte2 = (Byte)((_DataSource[Source + 1] & (0x80 >> k)) >> (7 - (k >> 0)));
+							Byte Byte1 = (Byte)((_DataSource[Source] & (0x80 >> k)) >> (7 - k));
+							Byte Byte2 = (Byte)((_DataSource[Source + 1] & (0x80 >> k)) >> (7 - k));
 
 							UInt32 DestAddress = (UInt32)((((Y + j) * TilesetWidth) * TileWidth) + X + k);
 							if (DestAddress >= _GraphicsBuffer.Length) {
 								throw new IndexOutOfRangeException("Destination array index out of range");
 							}
 
-							switch ((Byte)((Byte2 << 1) + Byte1)) {
+							switch ((Byte2 << 1) + Byte1) {
 								case 0: _GraphicsBuffer[DestAddress] = this.Palette[PalNo][(_BGPaletteRegister >> 0) & 0x03]; break;
 								case 1: _GraphicsBuffer[DestAddress] = this.Palette[PalNo][(_BGPaletteRegister >> 2) & 0x03]; break;
 								case 2: _GraphicsBuffer[DestAddress] = this.Palette[PalNo][(_BGPaletteRegister >> 4) & 0x03]; break;
