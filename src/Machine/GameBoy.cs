@@ -351,11 +351,11 @@ namespace SelroRia.Machine {
 						// Reads 8 palettes of 4 little-endian 15-bit colours (64 bytes). Each
 						// 5-bit channel is shifted left by 3 and placed as red, green and blue in
 						// ARGB.
-						UInt16 Temp = (UInt16)((Source[Address + 1] << 8) | Source[Address]);
+						UInt16 Colour = (UInt16)((Source[Address + 1] << 8) | Source[Address]);
 						this.Palette[i][j] = 0xFF000000;
-						this.Palette[i][j] |= (UInt32)(((Temp & 0x1F) << 3) << (2 * 8));
-						this.Palette[i][j] |= (UInt32)((((Temp >> 8) & 3) << 6) | (((Temp & 224) >> 2))) << (1 * 8);
-						this.Palette[i][j] |= (UInt32)((((Temp >> 8) & 124) >> 2) << 3);
+						this.Palette[i][j] |= (UInt32)(((Colour & 0x1F) << 3) << (2 * 8));
+						this.Palette[i][j] |= (UInt32)((((Colour >> 8) & 3) << 6) | (((Colour & 224) >> 2))) << (1 * 8);
+						this.Palette[i][j] |= (UInt32)((((Colour >> 8) & 124) >> 2) << 3);
 						Address += 2;
 					}
 				}
@@ -534,15 +534,15 @@ namespace SelroRia.Machine {
 							// Each row is two bytes. The first gives bit 0 of each pixel and the
 							// second gives bit 1, most significant bit first for the leftmost
 							// pixel.
-							Byte Byte1 = (Byte)((_DataSource[Source] & (0x80 >> k)) >> (7 - k));
-							Byte Byte2 = (Byte)((_DataSource[Source + 1] & (0x80 >> k)) >> (7 - k));
+							Byte LowBit = (Byte)((_DataSource[Source] & (0x80 >> k)) >> (7 - k));
+							Byte HighBit = (Byte)((_DataSource[Source + 1] & (0x80 >> k)) >> (7 - k));
 
 							UInt32 DestAddress = (UInt32)((((Y + j) * TilesetWidth) * TileWidth) + X + k);
 							if (DestAddress >= _GraphicsBuffer.Length) {
 								throw new IndexOutOfRangeException("Destination array index out of range");
 							}
 
-							switch ((Byte2 << 1) + Byte1) {
+							switch ((HighBit << 1) + LowBit) {
 								case 0: _GraphicsBuffer[DestAddress] = this.Palette[PalNo][(_BGPaletteRegister >> 0) & 0x03]; break;
 								case 1: _GraphicsBuffer[DestAddress] = this.Palette[PalNo][(_BGPaletteRegister >> 2) & 0x03]; break;
 								case 2: _GraphicsBuffer[DestAddress] = this.Palette[PalNo][(_BGPaletteRegister >> 4) & 0x03]; break;
