@@ -586,7 +586,7 @@ namespace SelroRia.Machine {
 					if (_TilesetBitmap != null) {
 						_TilesetBitmap.Dispose();
 					}
-					SelroRia.Drawing.GetBitmap(out _TilesetBitmap, this._GraphicsBuffer, TilesetWidth * 8, TilesetHeight * 8);
+					SelroRia.Drawing.GetBitmap(out _TilesetBitmap, this._GraphicsBuffer, TilesetWidth * TileWidth, TilesetHeight * TileHeight);
 					return (_TilesetBitmap);
 				}
 			}
