@@ -298,7 +298,7 @@ namespace SelroRia.Machine {
 			public const Int32 TileWidth = 8;
 			public const Int32 TileHeight = 8;
 
-			private uint[][] Palette = new UInt32[8][];
+			private UInt32[][] Palette = new UInt32[8][];
 			/// <summary>
 			/// A 128x192 ARGB pixel buffer: 16x24 tiles of 8x8.
 			/// </summary>
@@ -309,7 +309,7 @@ namespace SelroRia.Machine {
 					return (this._GraphicsBuffer);
 				}
 			}
-			public byte BGPaletteRegister {
+			public Byte BGPaletteRegister {
 				get {
 					return _BGPaletteRegister;
 				}
@@ -365,7 +365,7 @@ namespace SelroRia.Machine {
 				return (Source[Address++]);
 			}
 
-			public void DecompressGSC(Byte[] Source, UInt32 Address, uint ByteCount) {
+			public void DecompressGSC(Byte[] Source, UInt32 Address, UInt32 ByteCount) {
 				List<Byte> Destination = new List<Byte>();
 
 				do {
